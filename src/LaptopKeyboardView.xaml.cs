@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -16,6 +17,47 @@ namespace Wosk
         {
             InitializeComponent();
             virtualKeyboard = (VirtualKeyboard)this.FindResource("virtualKeyboard");
+            PlaceKeys();
+        }
+
+        private const int KeySize = 40;
+
+        // The canvas's buttons in order, a row a line. Each key is "VK name:label:width in pixels":
+        // the label defaults to the name without KEY_, the width to KeySize, and a key with no
+        // name sends nothing.
+        private static readonly string[] rows =
+        {
+            "ESCAPE:Esc F1 F2 F3 F4 F5 F6 F7 F8 F9 F10 F11 F12",
+            "OEM_3:` KEY_1 KEY_2 KEY_3 KEY_4 KEY_5 KEY_6 KEY_7 KEY_8 KEY_9 KEY_0 OEM_MINUS:- OEM_PLUS:= BACK:Backspace:80",
+            "TAB:Tab:60 KEY_Q KEY_W KEY_E KEY_R KEY_T KEY_Y KEY_U KEY_I KEY_O KEY_P OEM_4:[ OEM_6:] OEM_5:\\:60",
+            "CAPITAL:Caps:70 KEY_A KEY_S KEY_D KEY_F KEY_G KEY_H KEY_J KEY_K KEY_L OEM_1:; OEM_7:' RETURN:Enter:90",
+            "LSHIFT:Shift:90 KEY_Z KEY_X KEY_C KEY_V KEY_B KEY_N KEY_M OEM_COMMA:, OEM_PERIOD:. OEM_2:/ RSHIFT:Shift:110",
+            "LCONTROL:Ctrl:50 LWIN:Win:50 MENU:Alt:50 SPACE:Space:290 MENU:Alt:50 RCONTROL:Ctrl:50 :Hide:60",
+        };
+
+        private void PlaceKeys()
+        {
+            int i = 0;
+            double width = 0;
+            for (int row = 0; row < rows.Length; row++)
+            {
+                double left = 0;
+                foreach (string[] key in rows[row].Split(' ').Select(k => k.Split(':')))
+                {
+                    Button b = (Button)keyboard.Children[i++];
+                    if (key[0] != "")
+                        b.CommandParameter = key[0];
+                    b.Content = key.Length > 1 ? key[1] : key[0].Replace("KEY_", "");
+                    b.Width = key.Length > 2 ? int.Parse(key[2]) : KeySize;
+                    b.Height = KeySize;
+                    Canvas.SetLeft(b, left);
+                    Canvas.SetTop(b, row * KeySize);
+                    left += b.Width;
+                }
+                width = Math.Max(width, left);
+            }
+            keyboard.Width = width;
+            keyboard.Height = rows.Length * KeySize;
         }
 
         public VirtualKeyboard virtualKeyboard;

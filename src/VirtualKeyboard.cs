@@ -3,7 +3,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using ManagedWinapi.Windows;
 using System.Runtime.InteropServices;
 
 namespace Wosk
@@ -106,7 +105,7 @@ namespace Wosk
                 ip.ki.dwFlags = 0; // KEYEVENTF_KEYDOWN
                 ip.ki.dwExtraInfo = 0;
                 ip.ki.wVk = (ushort)(keyCode);
-                j = NativeWin32.SendInput(1, ref ip, 28);
+                j = NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
   
         }
         

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Wosk
+{
+    public partial class App : Application
+    {
+    }
+}
