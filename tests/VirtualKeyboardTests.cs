@@ -51,7 +51,7 @@ public class VirtualKeyboardTests
     {
         bool keySentBeforeRelease = false;
         keyboard.PressAndHold("LCONTROL");
-        keyboard.PropertyChanged += (sender, e) => keySentBeforeRelease = (GetAsyncKeyState((int)VK.KEY_C) & 1) != 0;
+        keyboard.PropertyChanged += (sender, e) => keySentBeforeRelease = PressedKeys().Contains(VK.KEY_C);
         Assert.True(IsDown(VK.CONTROL));
 
         keyboard.PressAndRelease("KEY_C");
