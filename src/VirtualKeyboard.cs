@@ -96,7 +96,6 @@ namespace Wosk
         /// </summary>
         public void PressKey(VK keyCode)
         {
-                uint j = 0;
                 INPUT ip = new INPUT();
 
                 ip.type = 1; // INPUT_KEYBOARD
@@ -105,13 +104,12 @@ namespace Wosk
                 ip.ki.dwFlags = 0; // KEYEVENTF_KEYDOWN
                 ip.ki.dwExtraInfo = 0;
                 ip.ki.wVk = (ushort)(keyCode);
-                j = NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
+                NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
   
         }
         
         public void ReleaseKey(VK keyCode)
         {
-                uint j = 0;
                 INPUT ip = new INPUT();
                 ip.type = 1; // INPUT_KEYBOARD
                 ip.ki.wScan = 0;
@@ -120,7 +118,7 @@ namespace Wosk
                 ip.ki.dwExtraInfo = 0;
                 ip.ki.dwFlags = 2; // KEYEVENTF_KEYUP
                 ip.ki.wVk = (ushort)(keyCode);
-                j = NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
+                NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
             
         }
         
@@ -130,8 +128,6 @@ namespace Wosk
         /// </summary>
         public void SendKey(VK keyCode)
         {
-              uint j = 0;
-
                 INPUT ip = new INPUT();
                 ip.type = 1; // INPUT_KEYBOARD
                 ip.ki.wScan = 0;
@@ -139,11 +135,11 @@ namespace Wosk
                 ip.ki.dwFlags = 0; // KEYEVENTF_KEYDOWN
                 ip.ki.dwExtraInfo = 0;
                 ip.ki.wVk = (ushort)(keyCode);
-                j = NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
+                NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
                 
                 ip.ki.dwFlags = 2; // KEYEVENTF_KEYUP
                 ip.ki.wVk = (ushort)(keyCode);
-                j = NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
+                NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
 
         }
        
