@@ -114,7 +114,6 @@ namespace Wosk
                 ip.type = 1; // INPUT_KEYBOARD
                 ip.ki.wScan = 0;
                 ip.ki.time = 0;
-                ip.ki.dwFlags = 0; // KEYEVENTF_KEYDOWN
                 ip.ki.dwExtraInfo = 0;
                 ip.ki.dwFlags = 2; // KEYEVENTF_KEYUP
                 ip.ki.wVk = (ushort)(keyCode);
@@ -138,7 +137,6 @@ namespace Wosk
                 NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
                 
                 ip.ki.dwFlags = 2; // KEYEVENTF_KEYUP
-                ip.ki.wVk = (ushort)(keyCode);
                 NativeWin32.SendInput(1, ref ip, Marshal.SizeOf(ip));
 
         }
