@@ -69,7 +69,7 @@ namespace Wosk
             // WS_EX_NOACTIVATE keeps clicks on the keys from taking focus away from the program
             // the user is typing into. The value replaces every extended style rather than adding
             // to the one read just above.
-            NativeWin32.SetWindowLong(hwnd, NativeWin32.GWL_EXSTYLE, (IntPtr)NativeWin32.WS_EX_NOACTIVATE);
+            NativeWin32.SetWindowLong(hwnd, NativeWin32.GWL_EXSTYLE, NativeWin32.WS_EX_NOACTIVATE);
             RegisterHotkey();
         }
 
